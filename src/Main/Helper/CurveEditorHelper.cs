@@ -1,4 +1,3 @@
-using YourBeatingHeart.Main.DifficultyMusic;
 using System.IO;
 
 namespace YourBeatingHeart.Main.Helper

@@ -1,15 +1,12 @@
 namespace YourBeatingHeart.Main.States
 {
-    using Audio;
     using Effects;
     using Entities;
-    using Game;
     using Play;
     using SFML.Window;
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Utils;
     using SFML.Graphics;
     using SlimDX.XInput;
 

@@ -14,7 +14,6 @@ using YourBeatingHeart.Main.Sound;
 using YourBeatingHeart.Main.States.Play.Collision;
 using YourBeatingHeart.Main.States.Play.Entities;
 using YourBeatingHeart.Main.States.Play.Levels;
-using YourBeatingHeart.Main.States.SplashScreen;
 using Keyboard = SFML.Window.Keyboard;
 
 namespace YourBeatingHeart.Main.States.Play
@@ -66,7 +65,7 @@ namespace YourBeatingHeart.Main.States.Play
     public PlayState(Game game, int spawnPlayerCount)
       : base(game)
     {
-      this.Font = this.Game.LoadFont("feast_of_flesh.TTF");
+      this.Font = this.Game.LoadFont("feast_of_flesh.ttf");
       this.EntityList = new EntityList<Entity>();
       this.Players = new List<Player>();
       this.ItemList = new EntityList<Item>();
@@ -210,7 +209,7 @@ namespace YourBeatingHeart.Main.States.Play
 
       RemainType type = RemainType.Arm;
 
-      float randomRemainType = this.Game.Random(0, 1);
+      float randomRemainType = this.Game.Random(0f, 1f);
       if(randomRemainType > 0.5f)
       {
         type = RemainType.Skull;

@@ -1,18 +1,11 @@
 namespace YourBeatingHeart.Main.States.Play.Entities
 {
     using Entities;
-    using Audio;
     using Effects;
-    using Game;
     using Helper;
     using SFML.Window;
     using System.Collections.Generic;
 
-    public enum RemainType
-    {
-        Skull,
-        Arm
-    }
     public class Remains : AnimatedItem
     {
         public static readonly Dictionary<RemainType, string> AnimNames = new Dictionary<RemainType, string>() { { RemainType.Skull, "skull" }, { RemainType.Arm, "ork_arm" } };

@@ -1,6 +1,5 @@
 namespace YourBeatingHeart.Main.States.Play.Levels
 {
-    using Game;
     using SFML.Graphics;
     using SFML.Window;
     using System;

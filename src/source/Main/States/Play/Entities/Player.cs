@@ -1,7 +1,6 @@
 using System;
 using SFML.Graphics;
 using SFML.Window;
-using YourBeatingHeart.Main.Extensions.SFML;
 using YourBeatingHeart.Main.Graphics;
 using YourBeatingHeart.Main.Helper;
 using YourBeatingHeart.Main.Effects;
