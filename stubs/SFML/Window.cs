@@ -71,10 +71,20 @@ namespace SFML.Window
         }
 
         [DllImport(Native.Window)] private static extern VideoMode sfVideoMode_getDesktopMode();
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+
+        private static IntPtr display;
 
         public static VideoMode DesktopMode
         {
-            get { return sfVideoMode_getDesktopMode(); }
+            get
+            {
+                // An X server resets when its last client leaves (Xvfb has no other), and SFML leaves
+                // between this query and the window's creation: a connection kept open keeps it up.
+                if (display == IntPtr.Zero)
+                    display = XOpenDisplay(null);
+                return sfVideoMode_getDesktopMode();
+            }
         }
     }
 
