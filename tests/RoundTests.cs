@@ -57,6 +57,17 @@ namespace YourBeatingHeart.Tests
         }
 
         [Fact]
+        public void RemainsSpawnAsArmsAndAsSkulls()
+        {
+            Start(2);
+            for (int i = 0; i < 40; i++)
+                Round.SpawnRemains();
+
+            var types = Round.ItemList.CreateCopy().Values.SelectMany(items => items).OfType<Remains>().Select(remains => remains.RemainType);
+            Assert.Equal(2, types.Distinct().Count());
+        }
+
+        [Fact]
         public void AFastThrownRemainsStunsThePlayerItHitsWhoDropsWhatHeHolds()
         {
             Start(2);
