@@ -36,20 +36,21 @@ namespace YourBeatingHeart.Tests
             Harness.Xdotool("keyup Right");
             Assert.InRange(A.Position.X, 640 + 150, 640 + 200);
 
-            A.Set(640, 1024);
+            A.Set(960, 1024);
             Harness.Xdotool("keydown Up");
             Step(0.1f);
             Harness.Xdotool("keyup Up");
             Step(1f);
-            Assert.Equal(1024f, A.Position.Y); // released early: too short to reach the platform at 874
+            Assert.Equal(933f, A.Position.Y); // released early: only up to the first platform
 
+            A.Set(960, 1024);
             Harness.Xdotool("keydown Up");
             Step(1f);
             Harness.Xdotool("keyup Up");
-            Assert.Equal(874f, A.Position.Y);
+            Assert.Equal(843f, A.Position.Y);
             Assert.True(A.Standing);
 
-            B.Set(640, 1024);
+            B.Set(960, 933);
             Press("Down");
             Step(0.5f);
             Assert.True(Stunned(B));
@@ -71,6 +72,7 @@ namespace YourBeatingHeart.Tests
         public void AFastThrownRemainsStunsThePlayerItHitsWhoDropsWhatHeHolds()
         {
             Start(2);
+            A.Set(100, 1024);
             Round.AddEntity(new Remains(Round, A.Position, "items.xml", RemainType.Skull, 40f, 40f));
             B.Set(A.Position.X + 430, A.Position.Y);
             Round.AddEntity(new Remains(Round, B.Position, "items.xml", RemainType.Arm, 40f, 40f));
@@ -135,7 +137,7 @@ namespace YourBeatingHeart.Tests
         {
             Start(2);
             Execute();
-            A.Set(800, 424);
+            A.Set(800, 390);
             Step(2.5f); // the execution's animation ends
             Press("p");
             Step(0.5f);
