@@ -28,7 +28,7 @@ namespace YourBeatingHeart.Tests
         }
 
         [Fact]
-        public void PlayersWalkJumpOntoAPlatformDropThroughItAndStunWhomTheyLandOn()
+        public void PlayersWalkJumpOntoAPlatformAndStompThroughItOntoAnotherWhoIsStunned()
         {
             Start(2);
             Harness.Xdotool("keydown Right");
@@ -51,9 +51,12 @@ namespace YourBeatingHeart.Tests
             Assert.True(A.Standing);
 
             B.Set(960, 933);
-            Press("Down");
-            Step(0.5f);
+            Harness.Xdotool("keydown Down"); // drop through the platform and stomp
+            Press("o");
+            Harness.Xdotool("keyup Down");
+            Step(0.2f);
             Assert.True(Stunned(B));
+            Assert.InRange((long)Harness.Private(B, "stunEndTime") - Round.Timer.ElapsedMilliseconds, 5000, 6000);
             Assert.False(Stunned(A));
         }
 
