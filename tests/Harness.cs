@@ -63,8 +63,9 @@ namespace YourBeatingHeart.Tests
                 {
                     failure = e;
                 }
-                while (game.Window.IsOpen())
+                for (int i = 0; i < 50 && game.Window.IsOpen(); i++)
                     Xdotool("key Escape");
+                game.Window.Close();
             });
             thread.Start();
             game.Run();

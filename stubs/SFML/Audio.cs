@@ -15,7 +15,6 @@ namespace SFML.Audio
         [DllImport(Native.Audio)] private static extern void sfMusic_stop(IntPtr music);
         [DllImport(Native.Audio)] private static extern void sfMusic_setLoop(IntPtr music, bool loop);
         [DllImport(Native.Audio)] private static extern SoundStatus sfMusic_getStatus(IntPtr music);
-        [DllImport(Native.Audio)] private static extern void sfMusic_destroy(IntPtr music);
 
         private readonly IntPtr music;
 
@@ -24,11 +23,6 @@ namespace SFML.Audio
             music = sfMusic_createFromFile(filename);
             if (music == IntPtr.Zero)
                 throw new Exception("Failed to open music from file " + filename);
-        }
-
-        ~Music()
-        {
-            sfMusic_destroy(music); // each round opens its songs anew
         }
 
         public void Play() { sfMusic_play(music); }
