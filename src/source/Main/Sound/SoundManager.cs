@@ -20,6 +20,8 @@ namespace YourBeatingHeart.Main.Sound
     {
       foreach (SoundEvent soundEvent in Enum.GetValues(typeof(SoundEvent)))
       {
+        if (this.sounds.ContainsKey(soundEvent))
+          continue; // each sound holds one of OpenAL's few sources: load it once
         SoundBuffer buffer = new SoundBuffer(Path.Combine(Constants.FOLDER_SOUNDS, soundEvent + ".wav"));
         this.sounds[soundEvent] = new SFML.Audio.Sound(buffer);
       }
