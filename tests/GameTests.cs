@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 using YourBeatingHeart.Main.States;
@@ -53,9 +54,16 @@ namespace YourBeatingHeart.Tests
                 Harness.WaitFor(() => state() is SplashScreenState);
                 Harness.Xdotool("key 2");
                 Harness.WaitFor(() => state() is PlayState);
+                int songs = OpenSongs();
                 Harness.Xdotool("key Escape");
                 Harness.WaitFor(() => state() is SplashScreenState);
+                Assert.Equal(songs - 2, OpenSongs()); // the round's two songs are released
             });
+        }
+
+        private static int OpenSongs()
+        {
+            return new DirectoryInfo("/proc/self/fd").GetFiles().Count(fd => (fd.LinkTarget ?? "").Contains("Song_"));
         }
 
         [Fact]

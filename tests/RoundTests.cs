@@ -116,6 +116,13 @@ namespace YourBeatingHeart.Tests
             Assert.False(A.IsLocking);
             Assert.Equal(0, B.IsLockedCount);
             Assert.True(B.Alive);
+
+            Press("o"); // grabbed again, B is struck by the gods' lightning
+            Assert.Equal(1, B.IsLockedCount);
+            B.KilledByGod();
+            Step(Harness.Frame);
+            Assert.False(A.IsLocking);
+            Assert.Equal(0, B.IsLockedCount);
         }
 
         [Fact]
@@ -131,6 +138,13 @@ namespace YourBeatingHeart.Tests
             Assert.True(A.GodsFavor);
             Assert.False(B.GodsFavor);
             Assert.False(A.HasHeartInHand);
+            var eater = (YourBeatingHeart.Main.Graphics.AnimatedSprite)Harness.Private(Round.HeartEater, "sprite");
+            while (eater.GetFrame() != 2)
+                Step(Harness.Frame);
+            float shake = (float)Harness.Private(Round.ScreenShake, "shakeTimer");
+            Step(Harness.Frame); // the crush shakes the screen once, not on every tick of its frame
+            Assert.Equal(2, eater.GetFrame());
+            Assert.True((float)Harness.Private(Round.ScreenShake, "shakeTimer") < shake);
             Step(3f);
             Assert.True(B.Alive);
         }

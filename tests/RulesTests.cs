@@ -62,6 +62,7 @@ namespace YourBeatingHeart.Tests
                 if (entity == first)
                 {
                     list.Remove(second);
+                    list.Remove(second); // a second removal removes nothing more
                     list.Add(added);
                 }
                 entity.Update(0);
@@ -77,7 +78,7 @@ namespace YourBeatingHeart.Tests
         }
 
         [Fact]
-        public void TheHeartbeatVibrationStepsThroughItsCurveAndLoops()
+        public void TheHeartbeatVibrationStepsThroughItsCurveAndLoopsOnlyWhenItRepeats()
         {
             var values = new float[] { 0f, 0.5f, 1f, 0.5f };
             var vibration = new ControllerVibration(0);
@@ -90,6 +91,11 @@ namespace YourBeatingHeart.Tests
             vibration.Update(0.05f);
             Assert.Equal(1f, vibration.CurrentIndex, 3);
             vibration.StopAnimation();
+            Assert.False(vibration.IsPlayingAnimation);
+
+            vibration.AddAnimation("once", new ControllerVibration.Animation(values, false, true, 50f));
+            vibration.PlayAnimation("once", 1);
+            vibration.Update(0.1f);
             Assert.False(vibration.IsPlayingAnimation);
         }
     }

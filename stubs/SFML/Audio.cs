@@ -8,13 +8,14 @@ namespace SFML.Audio
 {
     public enum SoundStatus { Stopped, Paused, Playing }
 
-    public class Music
+    public class Music : IDisposable
     {
         [DllImport(Native.Audio)] private static extern IntPtr sfMusic_createFromFile(string filename);
         [DllImport(Native.Audio)] private static extern void sfMusic_play(IntPtr music);
         [DllImport(Native.Audio)] private static extern void sfMusic_stop(IntPtr music);
         [DllImport(Native.Audio)] private static extern void sfMusic_setLoop(IntPtr music, bool loop);
         [DllImport(Native.Audio)] private static extern SoundStatus sfMusic_getStatus(IntPtr music);
+        [DllImport(Native.Audio)] private static extern void sfMusic_destroy(IntPtr music);
 
         private readonly IntPtr music;
 
@@ -27,6 +28,7 @@ namespace SFML.Audio
 
         public void Play() { sfMusic_play(music); }
         public void Stop() { sfMusic_stop(music); }
+        public void Dispose() { sfMusic_destroy(music); }
         public SoundStatus Status { get { return sfMusic_getStatus(music); } }
 
         public bool Loop

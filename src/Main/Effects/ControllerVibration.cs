@@ -100,6 +100,11 @@ namespace YourBeatingHeart.Main.Effects
                 return;
             
             CurrentIndex += elapsedTime * CurrentSpeed * currentAnimation.SpeedMultiplier;
+            if (!currentAnimation.Repeat && (int)CurrentIndex >= currentAnimation.Values.Length)
+            {
+                StopAnimation();
+                return;
+            }
             while ((int)CurrentIndex >= currentAnimation.Values.Length) // while because frames could be skipped/high speed
                 CurrentIndex -= currentAnimation.Values.Length;
 

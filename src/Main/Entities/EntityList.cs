@@ -84,12 +84,13 @@ namespace YourBeatingHeart.Main.Entities
 
         private void InternalRemove(TEntity entity)
         {
+            addList.Remove(entity);
             if (!entityLayerDictionary.ContainsKey(entity.Layer))
                 return;
 
             List<TEntity> list = entityLayerDictionary[entity.Layer];
-            list.Remove(entity);
-            addList.Remove(entity);
+            if (!list.Remove(entity))
+                return;
 
             if (list.Count == 0)
                 entityLayerDictionary.Remove(entity.Layer);

@@ -10,7 +10,7 @@ namespace YourBeatingHeart.Main.Helper
         {
             long min = ms / (1000 * 60); //60'000 ms
             long sec = (ms / 1000) % 60; //1'000 ms
-            return min.ToString() + ":" + sec.ToString();
+            return min.ToString() + ":" + sec.ToString("00");
         }
 
         public static Vector2f GetCenter(this FloatRect rect)

@@ -31,8 +31,9 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 
         public override void Update(float elapsedTime)
         {
+            int previousFrame = sprite.GetFrame();
             this.sprite.Update(elapsedTime);
-            if(sprite.GetFrame() == 2)
+            if(sprite.GetFrame() == 2 && previousFrame != 2)
             {
                 SoundManager.Instance.PlaySound(SoundEvent.TowerCrush);
                 playState.ScreenShake.Shake(1.3f, 0.2f);

@@ -226,6 +226,10 @@ namespace YourBeatingHeart.Main.States.Play
     public override void TearDown()
     {
       this.music[this.activeMusicIndex].Stop();
+      foreach (Music song in this.music)
+      {
+        song.Dispose();
+      }
 
       this.TweakingManager.Destroy();
       this.TweakingManager = null;

@@ -25,7 +25,7 @@ namespace YourBeatingHeart.Main.States.Play.Levels
 
     public void Load(string name)
     {
-      var r = new StreamReader(Path.Combine(Constants.FOLDER_LEVELS, name + ".txt"));
+      using (var r = new StreamReader(Path.Combine(Constants.FOLDER_LEVELS, name + ".txt")))
       while (r.Peek() != -1)
       {
         string line = r.ReadLine();

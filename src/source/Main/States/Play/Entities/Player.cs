@@ -523,7 +523,8 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 				if (!canExecute(this.executedPlayer))
 				{
 					IsLocking = false;
-					this.executedPlayer.IsLockedCount--;
+					if (this.executedPlayer.Alive) // a dead player's Kill has already released his lock
+						this.executedPlayer.IsLockedCount--;
 					this.executedPlayer = null;
 					StopButtonMashing(this.keyAttack);
 				}
@@ -713,8 +714,8 @@ namespace YourBeatingHeart.Main.States.Play.Entities
             this.IsLocking = false;
 			if (executedPlayer != null)
 			{
-				int random = this.Game.Random(4) - 1;
-				if (random == 0) 
+				int random = this.Game.Random(1, 4);
+				if (random == 1) 
 				{
 					SoundManager.Instance.PlaySound (SoundEvent.Execute); 
 				} 
@@ -1088,7 +1089,8 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 			DropItem();
 			if(this.executedPlayer != null)
 			{
-				this.executedPlayer.IsLockedCount--;
+				if (this.executedPlayer.Alive)
+					this.executedPlayer.IsLockedCount--;
 				StopButtonMashing(this.keyAttack);
 			}
 			this.executedPlayer = null;
