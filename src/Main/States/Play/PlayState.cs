@@ -406,7 +406,7 @@ namespace YourBeatingHeart.Main.States.Play
         Sprite tieSprite =  new Sprite(Game.LoadTexture("no_winner.png"));
         tieSprite.Origin = new Vector2f((float)tieSprite.Texture.Size.X/2, (float)tieSprite.Texture.Size.Y / 2);
         tieSprite.Position = new Vector2f(960f, 540f);
-        AddEntity(new DrawableEntity(tieSprite, 10));
+        AddEntity(new DrawableEntity(tieSprite, PlayState.Layers.TopmostText));
         RestartDelayed(Constants.RESTART_DELAY_AFTER_NO_WINNER);
       }
       else
@@ -419,7 +419,7 @@ namespace YourBeatingHeart.Main.States.Play
         Sprite tieSprite = new Sprite(Game.LoadTexture("sacrifice_yourself.png"));
         tieSprite.Origin = new Vector2f((float)tieSprite.Texture.Size.X / 2, (float)tieSprite.Texture.Size.Y / 2);
         tieSprite.Position = new Vector2f(960f, 540f);
-        AddEntity(new DrawableEntity(tieSprite, 10));
+        AddEntity(new DrawableEntity(tieSprite, PlayState.Layers.TopmostText));
       }
     }
 

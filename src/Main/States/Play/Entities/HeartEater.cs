@@ -20,7 +20,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
             sprite.Position = position;
             sprite.Play("PyramidTop");
             sprite.Pause();
-            this.Layer = 4;
+            this.Layer = PlayState.Layers.HeartEater;
         }
 
         public void Play()

@@ -28,7 +28,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
             this.Type = type;
             this.width = width;
             this.height = height;
-            this.Layer = 6;
+            this.Layer = PlayState.Layers.Items;
         }
 
         public override void Update(float elapsedTime)

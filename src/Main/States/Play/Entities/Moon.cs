@@ -24,7 +24,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 			moonSprite = new Sprite(playState.Game.LoadTexture("Moon.png"));
 			moonSprite.Origin = new Vector2f((float)(moonSprite.Texture.Size.X / 2), (float)(moonSprite.Texture.Size.Y / 2));
 			this.PlayState = playState;
-			this.Layer = 1;
+			this.Layer = PlayState.Layers.Moon;
 		}
 
 

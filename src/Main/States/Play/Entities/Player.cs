@@ -233,7 +233,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 
 			keyMashingCompleted = new List<Keyboard.Key>();
 
-			this.Layer = 5;
+			this.Layer = PlayState.Layers.Players;
 			this.HoldingItem = null;
 			this.Alive = true;
             

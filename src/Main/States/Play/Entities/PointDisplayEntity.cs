@@ -79,7 +79,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
         private PlayState playState;
         private List<PlayerPointDisplay> pointDisplays;
 
-        public PointDisplayEntity(PlayState playState) : base(null, 10)
+        public PointDisplayEntity(PlayState playState) : base(null, PlayState.Layers.TopmostText)
         {
             pointDisplays = new List<PlayerPointDisplay>();
             for(int i = 0; i < playState.Players.Count; i++)

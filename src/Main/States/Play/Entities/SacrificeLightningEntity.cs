@@ -16,7 +16,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
         public float timer;
 
         public SacrificeLightningEntity(PlayState _state, Vector2f _pos)
-            : base(new AnimatedSprite("items.xml", _state.Game), 9)
+            : base(new AnimatedSprite("items.xml", _state.Game), PlayState.Layers.Overlay)
         {
             state = _state;
             sprite = (Drawable as AnimatedSprite);

@@ -37,7 +37,7 @@ namespace YourBeatingHeart.Main.States.Play.Levels
         CollisionLines.Add(new CollisionLine(y, left, right));
       }
 
-      Sky = new DrawableEntity(new Sprite(this.Game.LoadTexture(name + "_Sky.png")), 0);
+      Sky = new DrawableEntity(new Sprite(this.Game.LoadTexture(name + "_Sky.png")), PlayState.Layers.Sky);
       Foreground = new DrawableEntity(new Sprite(this.Game.LoadTexture(name + "_Foreground.png")), PlayState.Layers.LevelForeground);
       
       Blood = new TempleBlood(this.Game, new Vector2f(510, 400), name);

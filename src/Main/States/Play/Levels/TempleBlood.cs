@@ -27,7 +27,7 @@ namespace YourBeatingHeart.Main.States.Play.Levels
                 sprites[i].Color = new Color(255, 255, 255, (byte)alpha);
                 sprites[i].Position = position;
             }
-            Layer = 3;
+            Layer = PlayState.Layers.TempleBlood;
         }
 
         public override void Update(float elapsedTime)
