@@ -86,10 +86,10 @@ namespace YourBeatingHeart.Main
 
         public static float[,] SCORE_X_POS = new float[,]
         { // Hier ist die Startposition X des Zählers
-            { 1920f / 2, 0f, 0f, 0f }, 
-            { 1920f / 4, 1920f / 4 * 3, 0f, 0f }, 
-            { 1920f / 3, 1920f / 2, 1920f / 3 * 2, 0f }, 
-            { 1920f / 5, 1920f / 5 * 2, 1920f / 5 * 3, 1920f / 5 * 4 }
+            { TARGET_WIDTH / 2f, 0f, 0f, 0f }, 
+            { TARGET_WIDTH / 4f, TARGET_WIDTH / 4f * 3, 0f, 0f }, 
+            { TARGET_WIDTH / 3f, TARGET_WIDTH / 2f, TARGET_WIDTH / 3f * 2, 0f }, 
+            { TARGET_WIDTH / 5f, TARGET_WIDTH / 5f * 2, TARGET_WIDTH / 5f * 3, TARGET_WIDTH / 5f * 4 }
         };
         // Hier ist die Farbe des Zählers
         public static readonly Dictionary<uint, Color> PLAYER_COLORS = new Dictionary<uint, Color>()

@@ -7,9 +7,9 @@ namespace YourBeatingHeart.Main.Helper
 {
     public class MathHelper
     {
-        public const float FULL_ANGLE_RAD = 6.2831855F;
-        public const float HALF_ANGLE_RAD = 3.1415927F;
-        public const float QUARTER_ANGLE_RAD = 1.5707964F;
+        public const float FULL_ANGLE_RAD = (float)Math.PI * 2;
+        public const float HALF_ANGLE_RAD = (float)Math.PI;
+        public const float QUARTER_ANGLE_RAD = (float)Math.PI / 2;
 
         public static int Clamp(int value, int min, int max)
         {

@@ -41,11 +41,11 @@ namespace YourBeatingHeart.Main.States
             loadingSprite.Origin = new Vector2f(loadingSprite.Texture.Size.X/2, loadingSprite.Texture.Size.Y);
 
             int spaceBetweenText = 15;
-            chooseAmount.Position = new Vector2f(500, 1080 - chooseAmount.Texture.Size.Y - 20);
+            chooseAmount.Position = new Vector2f(500, Constants.TARGET_HEIGHT - chooseAmount.Texture.Size.Y - 20);
             players2.Position = chooseAmount.Position + new Vector2f(chooseAmount.Texture.Size.X + spaceBetweenText + 5, 0);
             players3.Position = players2.Position + new Vector2f(players2.Texture.Size.X + spaceBetweenText, 0);
             players4.Position = players3.Position + new Vector2f(players3.Texture.Size.X + spaceBetweenText, 0);
-            loadingSprite.Position = new Vector2f(960, 1080);
+            loadingSprite.Position = new Vector2f(960, Constants.TARGET_HEIGHT);
             loading = false;
         }
 

@@ -120,7 +120,7 @@ namespace YourBeatingHeart.Main.States.Play
       // Add player with controller
       while (this.Players.Count<this.spawnPlayerCount && new SlimDX.XInput.Controller(ControllerVibration.IdToUserIndex((uint)this.Players.Count)).IsConnected)
       {
-        Player player = new Player(this, Constants.PLAYER_NAMES[this.Players.Count], new Vector2f(((float)(this.Players.Count + 1) / (this.spawnPlayerCount + 1)) * 1920f, 1024f),
+        Player player = new Player(this, Constants.PLAYER_NAMES[this.Players.Count], new Vector2f(((float)(this.Players.Count + 1) / (this.spawnPlayerCount + 1)) * Constants.TARGET_WIDTH, Constants.PLAYER_START_HEIGHT),
           playerSize,
           Keyboard.Key.F2,
           Keyboard.Key.F2,
@@ -135,7 +135,7 @@ namespace YourBeatingHeart.Main.States.Play
 
       if (this.Players.Count<this.spawnPlayerCount)
       {
-        Player player = new Player(this, Constants.PLAYER_NAMES[this.Players.Count], new Vector2f(((float)(this.Players.Count + 1) / (this.spawnPlayerCount + 1)) * 1920f, 1024f),
+        Player player = new Player(this, Constants.PLAYER_NAMES[this.Players.Count], new Vector2f(((float)(this.Players.Count + 1) / (this.spawnPlayerCount + 1)) * Constants.TARGET_WIDTH, Constants.PLAYER_START_HEIGHT),
           playerSize,
           Keyboard.Key.Up,
           Keyboard.Key.Down,
@@ -151,7 +151,7 @@ namespace YourBeatingHeart.Main.States.Play
 
       if (this.Players.Count<this.spawnPlayerCount)
       {
-        Player player = new Player(this, Constants.PLAYER_NAMES[this.Players.Count], new Vector2f(((float)(this.Players.Count + 1) / (this.spawnPlayerCount + 1)) * 1920f, 1024f),
+        Player player = new Player(this, Constants.PLAYER_NAMES[this.Players.Count], new Vector2f(((float)(this.Players.Count + 1) / (this.spawnPlayerCount + 1)) * Constants.TARGET_WIDTH, Constants.PLAYER_START_HEIGHT),
           playerSize,
           Keyboard.Key.W,
           Keyboard.Key.S,
@@ -182,7 +182,7 @@ namespace YourBeatingHeart.Main.States.Play
       this.HeartEater = new HeartEater(this, new Vector2f(830f, 110f));
       this.AddEntity(this.HeartEater);
 
-      for (var i = 0; i < 5; i++)
+      for (var i = 0; i < Constants.REMAINS_COUNT; i++)
       {
         this.SpawnRemains();
       }
@@ -203,7 +203,7 @@ namespace YourBeatingHeart.Main.States.Play
       float spawnMargin = 50f;
 
       float minCoordX = spawnMargin;
-      float maxCoordX = 1920f - spawnMargin * 2;
+      float maxCoordX = Constants.TARGET_WIDTH - spawnMargin * 2;
       float minCoordY = 0;
       float maxCoordY = 1020f;
 
@@ -302,7 +302,7 @@ namespace YourBeatingHeart.Main.States.Play
 
       if (this.killingPhaseCountdown <= 0.0f)
       {
-        this.killingPhaseCountdown = 2.0f;
+        this.killingPhaseCountdown = Constants.KILLING_PHASE_BETWEEN_DELAY;
         this.ExecuteKills();
       }
     }
@@ -437,9 +437,9 @@ namespace YourBeatingHeart.Main.States.Play
 
     public Vector2f GetSpawnPosition(Player player)
     {
-      float margin = 10 + player.CollisionRect.Width / 2;
-      float x = this.Game.Random(margin, 1920f - margin);
-      float y = 1020f;
+      float margin = Constants.RESPAWN_BORDER + player.CollisionRect.Width / 2;
+      float x = this.Game.Random(margin, Constants.TARGET_WIDTH - margin);
+      float y = Constants.RESPAWN_HEIGHT;
 
       return new Vector2f(x, y);
     }

@@ -64,9 +64,9 @@ namespace YourBeatingHeart.Main.States.Play.Collision
         delta.X = r.Left*-1;
       }
 
-      if (r.Left + r.Width + delta.X > 1920f)
+      if (r.Left + r.Width + delta.X > Constants.TARGET_WIDTH)
       {
-        delta.X = 1920f - r.Left -r.Width;
+        delta.X = Constants.TARGET_WIDTH - r.Left -r.Width;
       }
 
       return delta;

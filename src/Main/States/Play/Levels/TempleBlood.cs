@@ -23,7 +23,7 @@ namespace YourBeatingHeart.Main.States.Play.Levels
             for (int i = 0; i < numSprites; i++)
             {
                 sprites[i] = new Sprite(texture);
-                float alpha = 255f * ((numSprites - i) / (float)15);
+                float alpha = 255f * ((numSprites - i) / (float)numSprites);
                 sprites[i].Color = new Color(255, 255, 255, (byte)alpha);
                 sprites[i].Position = position;
             }
