@@ -34,7 +34,7 @@ namespace YourBeatingHeart.Main.Graphics
         {
             currentFrame = 0;
             frameCount = _frames.Count;
-            frameTime = 1.0f / (float)fps;
+            frameTime = 1.0f / fps;
             frameRects = new List<IntRect>();
             offsets = new List<Vector2f>();
             foreach(var f in _frames)

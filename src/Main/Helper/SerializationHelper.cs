@@ -43,8 +43,7 @@ namespace YourBeatingHeart.Main.Helper
 			{
 				stream = File.Open(filename, FileMode.Open);
 				var bFormatter = new BinaryFormatter();
-				var toReturn = (ISerializable)bFormatter.Deserialize(stream);
-				return toReturn;
+				return (ISerializable)bFormatter.Deserialize(stream);
 			}
 			catch (Exception e)
 			{

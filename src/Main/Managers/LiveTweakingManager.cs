@@ -43,9 +43,9 @@ namespace YourBeatingHeart.Main.Managers
 
             VariableWatches = new Dictionary<string, VariableGetter>()
             {
-                { "Gravity", () => (object)Constants.GRAVITY },
-                { "Walk Speed", () => (object)Constants.PLAYER_WALK_SPEED },
-                { "Jump Impulse", () => (object)Constants.PLAYER_JUMP_IMPULSE },
+                { "Gravity", () => Constants.GRAVITY },
+                { "Walk Speed", () => Constants.PLAYER_WALK_SPEED },
+                { "Jump Impulse", () => Constants.PLAYER_JUMP_IMPULSE },
             };
         }
 

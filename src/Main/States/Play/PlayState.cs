@@ -247,7 +247,7 @@ namespace YourBeatingHeart.Main.States.Play
         this.Restart();
       }
       
-      this.EntityList.Update((float)elapsedTime);
+      this.EntityList.Update(elapsedTime);
       this.ScreenShake.Update(elapsedTime);
       
       this.UpdateMusic();

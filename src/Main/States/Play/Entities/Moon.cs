@@ -22,7 +22,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 		public MoonEntity(PlayState playState) : base(playState.Game, default(Vector2f), 0f)
 		{
 			moonSprite = new Sprite(playState.Game.LoadTexture("Moon.png"));
-			moonSprite.Origin = new Vector2f((float)(moonSprite.Texture.Size.X / 2), (float)(moonSprite.Texture.Size.Y / 2));
+			moonSprite.Origin = new Vector2f(moonSprite.Texture.Size.X / 2, moonSprite.Texture.Size.Y / 2);
 			this.PlayState = playState;
 			this.Layer = PlayState.Layers.Moon;
 		}
@@ -30,7 +30,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 
 		public override void Update(float elapsedTime)
 		{
-			float percentage = 1f - MathHelper.Clamp((float)this.PlayState.TimeRemaining / (float)Constants.ROUND_LENGTH, 0f, 1f);
+			float percentage = 1f - MathHelper.Clamp((float)this.PlayState.TimeRemaining / Constants.ROUND_LENGTH, 0f, 1f);
 
 			moonSprite.Position = moonFrom + moonDelta * percentage;
 		}

@@ -888,7 +888,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 				this.playState.HeartEater.Play();
 			}
 			//allows to stomp with Down
-                if ((this.downPressed))
+                if (this.downPressed)
             {
 				System.Console.Out.WriteLine("stomping");
 				this.velocity.X = 0;
@@ -978,7 +978,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
                             }
                             else
                             {
-                                direction.X = MathHelper.Clamp(direction.X, -1.0f, -0.7f);;
+                                direction.X = MathHelper.Clamp(direction.X, -1.0f, -0.7f);
                             }
                         }
                     }
