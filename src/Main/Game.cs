@@ -224,9 +224,9 @@ namespace YourBeatingHeart.Main
         {
             if (this.cacheFonts.ContainsKey(path))
                 return cacheFonts[path];
-            var texture = new Font(System.IO.Path.Combine(Constants.FOLDER_FONTS, path));
-            this.cacheFonts[path] = texture;
-            return texture;
+            var font = new Font(System.IO.Path.Combine(Constants.FOLDER_FONTS, path));
+            this.cacheFonts[path] = font;
+            return font;
         }
         #endregion
 

@@ -416,10 +416,10 @@ namespace YourBeatingHeart.Main.States.Play
 
         SoundManager.Instance.PlaySound(SoundEvent.Winner);
 
-        Sprite tieSprite = new Sprite(Game.LoadTexture("sacrifice_yourself.png"));
-        tieSprite.Origin = new Vector2f((float)tieSprite.Texture.Size.X / 2, (float)tieSprite.Texture.Size.Y / 2);
-        tieSprite.Position = new Vector2f(960f, 540f);
-        AddEntity(new DrawableEntity(tieSprite, PlayState.Layers.TopmostText));
+        Sprite sacrificeSprite = new Sprite(Game.LoadTexture("sacrifice_yourself.png"));
+        sacrificeSprite.Origin = new Vector2f((float)sacrificeSprite.Texture.Size.X / 2, (float)sacrificeSprite.Texture.Size.Y / 2);
+        sacrificeSprite.Position = new Vector2f(960f, 540f);
+        AddEntity(new DrawableEntity(sacrificeSprite, PlayState.Layers.TopmostText));
       }
     }
 

@@ -404,7 +404,7 @@ namespace YourBeatingHeart.Main.States.Play.Entities
             if (otherPlayer != null && otherPlayer != this)
             {
 				//top collisions
-				float otherPlayerHeight = otherPlayer.CollisionRect.Top + otherPlayer.CollisionRect.Height;
+				float otherPlayerBottom = otherPlayer.CollisionRect.Top + otherPlayer.CollisionRect.Height;
                 if (this.Position.Y < otherPlayer.CollisionRect.Top)
                 {
 					//stomp other player
@@ -414,9 +414,9 @@ namespace YourBeatingHeart.Main.States.Play.Entities
                 else
                 {
 					//bottom collisions
-					if (this.Position.Y > otherPlayerHeight)
+					if (this.Position.Y > otherPlayerBottom)
 					{
-						if (this.Position.Y + correctedOffset.Y < otherPlayerHeight) //player would be on top of other player after collision?
+						if (this.Position.Y + correctedOffset.Y < otherPlayerBottom) //player would be on top of other player after collision?
 						{
 							//get stomped
 							Stun ((long)(Constants.STUN_DURATION * Math.Min(otherPlayer.velocity.Y, 3000f) / 1500f));
@@ -1102,14 +1102,14 @@ namespace YourBeatingHeart.Main.States.Play.Entities
 			this.CanPickupItemGuiElement = false;
 		}
 
-		public void Respawn(bool _immidiate = true)
+		public void Respawn(bool _immediate = true)
 		{
 			if ( Alive )
 			{
 				return;
 			}
 			
-			if (_immidiate)
+			if (_immediate)
 			{
 				SoundManager.Instance.PlaySound(SoundEvent.Spawn);
 				Vector2f spawnPos = playState.GetSpawnPosition(this);

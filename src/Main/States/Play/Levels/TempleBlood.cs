@@ -12,7 +12,7 @@ namespace YourBeatingHeart.Main.States.Play.Levels
         private Sprite[] sprites;
         private int width = 893;
         private int height = 626;
-        int position;
+        int bloodHeight;
         public PlayState PlayState;
 
         public TempleBlood(Game game, SFML.Window.Vector2f position, string levelName) : base(game, position, 0)
@@ -32,14 +32,14 @@ namespace YourBeatingHeart.Main.States.Play.Levels
 
         public override void Update(float elapsedTime)
         {
-            position = PlayState.totalScore * 50;
+            bloodHeight = PlayState.totalScore * 50;
         }
 
         public override void Draw(RenderTarget renderTarget)
         {
             for (int i = 0; i < numSprites; i++)
             {
-                int y0 = position - (numSprites - i) * (spriteHeight);
+                int y0 = bloodHeight - (numSprites - i) * (spriteHeight);
                 int y1 = y0 + spriteHeight;
 
                 y0 = Math.Max(0, y0);
